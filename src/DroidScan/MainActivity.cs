@@ -11,7 +11,6 @@ using ZXing.Mobile;
 using System.Linq;
 using System.Text;
 using System.Net;
-using Java.Net;
 using System.Net.Sockets;
 
 namespace ObvoFen
