@@ -55,7 +55,7 @@ namespace Android.App
     {
         static readonly List<(View View, Action Back)> screens = new();
 
-        public static View Front { get { lock (screens) return screens.Count > 0 ? screens[^1].View : null; } }
+        static View Front { get { lock (screens) return screens.Count > 0 ? screens[^1].View : null; } }
 
         // Starts the app's activity marked MainLauncher, as the launcher does.
         public static Activity Launch(Assembly app)
