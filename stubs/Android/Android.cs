@@ -171,9 +171,8 @@ namespace Android.Views
 
     public class Window
     {
-        public WindowManagerFlags Flags { get; private set; }
-
-        public void AddFlags(WindowManagerFlags flags) => Flags |= flags;
+        // No window is drawn here, so no flag changes anything.
+        public void AddFlags(WindowManagerFlags flags) { }
     }
 
     public class View
