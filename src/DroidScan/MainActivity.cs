@@ -113,7 +113,7 @@ namespace ObvoFen
 
         #region Communication
 
-        private void ConnectButton_Click(object sender, EventArgs e)
+        private async void ConnectButton_Click(object sender, EventArgs e)
         {
             if (client != null)
             {
@@ -133,7 +133,8 @@ namespace ObvoFen
             }
             else
             {                
-                string ipAddress = GetServerIP();
+                ((Button)sender).Enabled = false;
+                string ipAddress = await System.Threading.Tasks.Task.Run(() => GetServerIP());
 
                 string toastText = "";
 
@@ -154,9 +155,16 @@ namespace ObvoFen
                 if (ipAddress.Length > 0)
                 {
                     client = new WedgeClient(ipAddress, Port);
-                    client.Connect();
+                    try
+                    {
+                        await System.Threading.Tasks.Task.Run(() => client.Connect());
+                    }
+                    catch (SocketException)
+                    {
+                        client = null;
+                    }
 
-                    if (client.isConnected)
+                    if (client != null && client.isConnected)
                     {
                         RunOnUiThread(() =>
                         {
@@ -173,6 +181,7 @@ namespace ObvoFen
                     ((Button)sender).Text = "Disconnect";
                 }
             }
+            ((Button)sender).Enabled = true;
         }
         #endregion
 
@@ -301,13 +310,14 @@ namespace ObvoFen
             scanner.CustomOverlay = customView;
 
             ZXing.Result result = null;
+            bool scanning = true;
 
             if (autoFocusCheckBox.Checked)
             {
                 System.Threading.Thread autoFocusThread = new System.Threading.Thread(() =>
                 {
 
-                    while (result == null)
+                    while (scanning)
                     {
                         scanner.AutoFocus();
                         System.Threading.Thread.Sleep(4000);
@@ -319,6 +329,7 @@ namespace ObvoFen
             }
 
             result = await scanner.Scan();
+            scanning = false;
 
             HandleScanResult(result);
         }

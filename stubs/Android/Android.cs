@@ -89,7 +89,7 @@ namespace Android.App
             front.Back?.Invoke();
         }
 
-        public static void Tap(string idName) => (Front?.All().FirstOrDefault(v => v.IdName == idName) as Button)?.PerformClick();
+        public static void Tap(string idName) => (Front?.All().FirstOrDefault(v => v.IdName == idName && v.Enabled) as Button)?.PerformClick();
 
         public static void Print()
         {
@@ -179,6 +179,7 @@ namespace Android.Views
     {
         public int Id { get; internal set; }
         public string IdName { get; internal set; }
+        public bool Enabled { get; set; } = true;
 
         public T FindViewById<T>(int id) where T : View => (T)All().FirstOrDefault(v => v.Id == id);
 

@@ -1,3 +1,5 @@
+using System.Net.Sockets;
+using System.Text;
 using Android.App;
 using Android.Widget;
 using ObvoFen;
@@ -25,6 +27,14 @@ public class MainActivityTests : IDisposable
 
     static string ConnectText(Activity app) => app.FindViewById<Button>(Resource.Id.ConnectButton).Text;
 
+    // Taps Connect and waits until its work, done off the UI thread, ends.
+    static void TapConnect(Activity app)
+    {
+        Host.Tap("ConnectButton");
+        for (int i = 0; i < 100 && !app.FindViewById<Button>(Resource.Id.ConnectButton).Enabled; i++)
+            Thread.Sleep(100);
+    }
+
     string[] Lines
     {
         get { lock (Console.Out) return output.ToString().Split(Environment.NewLine); }
@@ -32,7 +42,7 @@ public class MainActivityTests : IDisposable
 
     void WaitFor(string line)
     {
-        for (int i = 0; i < 50 && !Lines.Contains(line); i++)
+        for (int i = 0; i < 100 && !Lines.Contains(line); i++)
             Thread.Sleep(100);
         Assert.Contains(line, Lines);
     }
@@ -73,7 +83,7 @@ public class MainActivityTests : IDisposable
     {
         using var server = new PCServer();
         var app = Launch();
-        Host.Tap("ConnectButton");
+        TapConnect(app);
         Assert.Contains("Toast: Server found at: 127.0.0.1", Lines);
         Assert.Contains("Toast: Connected to server", Lines);
         Assert.Equal("Disconnect", ConnectText(app));
@@ -92,16 +102,31 @@ public class MainActivityTests : IDisposable
     {
         var app = Launch();
         Host.Tap("ConnectButton");
-        Assert.Contains("Toast: Server not found!", Lines);
+        Host.Tap("ConnectButton");
+        Assert.DoesNotContain("Toast: Server not found!", Lines);
+        WaitFor("Toast: Server not found!");
         Assert.Equal("Connect to Server", ConnectText(app));
+    }
+
+    [Fact]
+    public void ConnectRefusedLeavesTheAppDisconnected()
+    {
+        var udp = new UdpClient();
+        var beacon = Encoding.ASCII.GetBytes("BarcodeDaemon02639d71-0935-35e8-9d1b-9dd1a2a34627");
+        using var timer = new Timer(_ => udp.Send(beacon, beacon.Length, "127.0.0.1", 22633), null, 0, 100);
+        var app = Launch();
+        TapConnect(app);
+        Assert.Contains("Toast: Server found at: 127.0.0.1", Lines);
+        Assert.Equal("Connect to Server", ConnectText(app));
+        TapConnect(app);
+        Assert.DoesNotContain("Toast: Disconnected", Lines);
     }
 
     [Fact]
     public void SingleScanSendsTheWholeCode()
     {
         using var server = new PCServer();
-        Launch();
-        Host.Tap("ConnectButton");
+        TapConnect(Launch());
         var code = string.Concat(Enumerable.Range(100, 60).Select(i => $"CODE{i}"));
         Host.Tap("buttonScan");
         Host.Tap("buttonZxingFlash");
@@ -125,8 +150,7 @@ public class MainActivityTests : IDisposable
     public void ContinuousScanSendsEachCodeUntilBack()
     {
         using var server = new PCServer();
-        Launch();
-        Host.Tap("ConnectButton");
+        TapConnect(Launch());
         Host.Tap("ContinuousScanButton");
         Camera.Show(Frame("FIRST-1"));
         Thread.Sleep(1600);
