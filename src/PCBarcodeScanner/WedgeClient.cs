@@ -93,8 +93,7 @@ namespace ObvoFen
             ByteLength[0] = (byte)(MessageBytes.Length / 256);
             ByteLength[1] = (byte)(MessageBytes.Length % 256);
 
-            byte[] BytesToSend = new byte[MessageBytes.Length + 2];
-            BytesToSend = ByteLength.Concat(MessageBytes).ToArray<byte>();
+            byte[] BytesToSend = ByteLength.Concat(MessageBytes).ToArray();
 
             ServerSocket.Send(BytesToSend);            
         }
