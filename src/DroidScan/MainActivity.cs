@@ -309,7 +309,6 @@ namespace ObvoFen
             //Apply the custom view to the scanner
             scanner.CustomOverlay = customView;
 
-            ZXing.Result result = null;
             bool scanning = true;
 
             if (autoFocusCheckBox.Checked)
@@ -328,7 +327,7 @@ namespace ObvoFen
                 autoFocusThread.Start();
             }
 
-            result = await scanner.Scan();
+            ZXing.Result result = await scanner.Scan();
             scanning = false;
 
             HandleScanResult(result);
